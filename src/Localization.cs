@@ -10,7 +10,7 @@ namespace AnotherClassMod;
 public static class Localization
 {
     public static Dictionary<LocalizedText.Language, PluginText> LocalizationTexts= new Dictionary<LocalizedText.Language, PluginText>();
-    public static LocalizedText.Language[] InnerLanguage = new[] { LocalizedText.Language.ENGLISH, LocalizedText.Language.CHINESE };
+    public static LocalizedText.Language[] InnerLanguage = new[] { LocalizedText.Language.ENGLISH, LocalizedText.Language.SimplifiedChinese };
     
     public static PluginText CurrentText
     {
@@ -32,7 +32,7 @@ public static class Localization
             Selector_ChangeClass = "Change Class",
             Selector_CancelCD = "Cancel Cool Down"
         });
-        LocalizationTexts.Add(LocalizedText.Language.CHINESE , new PluginText()
+        LocalizationTexts.Add(LocalizedText.Language.SimplifiedChinese , new PluginText()
         {
             Selector_CurrentClass = "当前职业",
             Selector_ChangeClass = "变更职业",

@@ -18,7 +18,6 @@ using AnotherClassMod.Class;
 using Photon.Pun;
 using UnityEngine.UI;
 using TMPro;
-using UnityEngine.Events;
 
 namespace AnotherClassMod;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using AnotherClassMod.Class;
-using AnotherClassMod.Class.Skill;
 using DG.Tweening;
 using HarmonyLib;
 using Peak.Afflictions;

@@ -39,7 +39,7 @@ namespace AnotherClassMod.Class
         {
             switch (LocalizedText.CURRENT_LANGUAGE)
             {
-                case LocalizedText.Language.CShrt:
+                case LocalizedText.Language.SimplifiedChinese:
                     return ("厨师");
                 default:
                     return "Cook";
@@ -50,7 +50,7 @@ namespace AnotherClassMod.Class
         {
             switch (LocalizedText.CURRENT_LANGUAGE)
             {
-                case LocalizedText.Language.CShrt:
+                case LocalizedText.Language.SimplifiedChinese:
                     return ("技能：生成锅；被动：抗饿光环");
                 default:
                     return "[Skill] Spawn Stovetop. [Passive] emits a hunger-reduction Aura.";

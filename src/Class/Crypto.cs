@@ -8,15 +8,11 @@
  */
 using HarmonyLib;
 using Photon.Pun;
-using Photon.Pun.UtilityScripts;
 using UnityEngine;
 using UnityEngine.InputSystem;
-using UnityEngine.InputSystem.Controls;
 using System;
 using Peak.Afflictions;
 using static UnityEngine.Object;
-using PeldaRia.TestMod.Class;
-using static PeldaRia.TestMod.Class.BaseClass;
 
 namespace AnotherClassMod.Class
 {
@@ -111,7 +107,7 @@ namespace AnotherClassMod.Class
         public override string InnerText_ClassDescription()
         {
             switch (LocalizedText.CURRENT_LANGUAGE) {
-                case LocalizedText.Language.CN: return "技能：召唤皇帝的新无人机（可交互、右键、ping）";
+                case LocalizedText.Language.SimplifiedChinese: return "技能：召唤皇帝的新无人机（可交互、右键、ping）";
                 default: return "[Skill] Summon the Emperor's New Drone(right click, ping).";
             }
         }
@@ -119,7 +115,7 @@ namespace AnotherClassMod.Class
         public override string InnerText_ClassName()
         {
             switch (LocalizedText.CURRENT_LANGUAGE) {
-                case LocalizedText.Language.CN: return "DJI高手";
+                case LocalizedText.Language.SimplifiedChinese: return "DJI高手";
                 default: return "Crypto";
             }
         }

@@ -9,10 +9,8 @@
 using System;
 
 using Peak.Afflictions;
-using PeldaRia.TestMod.Class;
 using UnityEngine;
 
-using PeldaRia.TestMod.Utils;
 
 namespace AnotherClassMod.Class
 {
@@ -88,7 +86,7 @@ namespace AnotherClassMod.Class
         {
             switch (LocalizedText.CURRENT_LANGUAGE)
             {
-                case LocalizedText.Language.CN: return "舞者";
+                case LocalizedText.Language.SimplifiedChinese: return "舞者";
                 default: return "Dancer";
             }
         }
@@ -96,7 +94,7 @@ namespace AnotherClassMod.Class
         {
             switch (LocalizedText.CURRENT_LANGUAGE)
             {
-                case LocalizedText.Language.CN: return "技能：更换舞伴；被动：靠近舞伴获得增强！";
+                case LocalizedText.Language.SimplifiedChinese: return "技能：更换舞伴；被动：靠近舞伴获得增强！";
                 default: return "[Skill] Switch Partner. [Passive] Proximity to partner grants a buff.";
             }
         }

@@ -8,19 +8,12 @@
 using BepInEx;
 using HarmonyLib;
 using Photon.Pun;
-using Photon.Pun.UtilityScripts;
-using Unity;
 using UnityEngine;
 using UnityEngine.InputSystem;
-using UnityEngine.InputSystem.Controls;
 using System;
 using System.Linq;
 
 using static UnityEngine.Object;
-using static PeldaRia.TestMod.Class.BaseClass;
-using PeldaRia.TestMod.Class;
-using PeldaRia.TestMod;
-using PeldaRia.TestMod.Utils;
 
 namespace AnotherClassMod.Class
 {
@@ -68,7 +61,7 @@ namespace AnotherClassMod.Class
         {
             switch (LocalizedText.CURRENT_LANGUAGE)
             {
-                case LocalizedText.Language.CN: return "技能：吹响号角！被动：恢复额外耐力条光环";
+                case LocalizedText.Language.SimplifiedChinese: return "技能：吹响号角！被动：恢复额外耐力条光环";
                 default: return "[Skill] Sound the Horn! [Passive] Aura: Extra Stamina Recovery";
             }
         }
@@ -77,7 +70,7 @@ namespace AnotherClassMod.Class
         {
             switch (LocalizedText.CURRENT_LANGUAGE)
             {
-                case LocalizedText.Language.CN: return "忍耐者";
+                case LocalizedText.Language.SimplifiedChinese: return "忍耐者";
                 default: return "Endurer";
             }
         }

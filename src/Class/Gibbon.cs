@@ -7,19 +7,12 @@
 using BepInEx;
 using HarmonyLib;
 using Photon.Pun;
-using Photon.Pun.UtilityScripts;
-using Unity;
 using UnityEngine;
 using UnityEngine.InputSystem;
-using UnityEngine.InputSystem.Controls;
 using System;
 using System.Linq;
 
 using static UnityEngine.Object;
-using static PeldaRia.TestMod.Class.BaseClass;
-using PeldaRia.TestMod.Class;
-using PeldaRia.TestMod;
-using PeldaRia.TestMod.Utils;
 
 namespace AnotherClassMod.Class
 {
@@ -82,7 +75,7 @@ namespace AnotherClassMod.Class
         {
             switch (LocalizedText.CURRENT_LANGUAGE)
             {
-                case LocalizedText.Language.CN: return "技能：把最远队友拉向自己(存在距离限制)；被动：右键拉队友的距离增大";
+                case LocalizedText.Language.SimplifiedChinese: return "技能：把最远队友拉向自己(存在距离限制)；被动：右键拉队友的距离增大";
                 default: return "[Skill] Pulls the farthest ally toward you (Max distance applies). [Passive] Extends the pull range when dragging allies via Right-Click";
             }
         }
@@ -91,7 +84,7 @@ namespace AnotherClassMod.Class
         {
             switch (LocalizedText.CURRENT_LANGUAGE)
             {
-                case LocalizedText.Language.CN: return "长臂猿";
+                case LocalizedText.Language.SimplifiedChinese: return "长臂猿";
                 default: return "Gibbon";
             }
         }

@@ -8,18 +8,12 @@
 using BepInEx;
 using HarmonyLib;
 using Photon.Pun;
-using Photon.Pun.UtilityScripts;
 using UnityEngine;
 using UnityEngine.InputSystem;
-using UnityEngine.InputSystem.Controls;
 using System;
 using System.Linq;
 
 using static UnityEngine.Object;
-using PeldaRia.TestMod.Class;
-using PeldaRia.TestMod;
-using PeldaRia.TestMod.Utils;
-using PeldaRia.TestMod.MonoBehaviors;
 
 namespace AnotherClassMod.Class
 {
@@ -71,7 +65,7 @@ namespace AnotherClassMod.Class
         {
             switch (LocalizedText.CURRENT_LANGUAGE)
             {
-                case LocalizedText.Language.CN: return "医生";
+                case LocalizedText.Language.SimplifiedChinese: return "医生";
                 default: return "Medic";
             }
         }
@@ -79,7 +73,7 @@ namespace AnotherClassMod.Class
         {
             switch (LocalizedText.CURRENT_LANGUAGE)
             {
-                case LocalizedText.Language.CN: return "技能：对范围内队友使用奶白金；被动：范围治疗光环";
+                case LocalizedText.Language.SimplifiedChinese: return "技能：对范围内队友使用奶白金；被动：范围治疗光环";
                 default: return "[Active] use Fortified Milk on allies. [Passive] Emits a Healing Aura.";
             }
         }

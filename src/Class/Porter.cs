@@ -8,19 +8,12 @@ using BepInEx;
 using HarmonyLib;
 using Peak.Afflictions;
 using Photon.Pun;
-using Photon.Pun.UtilityScripts;
-using Unity;
 using UnityEngine;
 using UnityEngine.InputSystem;
-using UnityEngine.InputSystem.Controls;
 using System;
 using System.Linq;
 
 using static UnityEngine.Object;
-using static PeldaRia.TestMod.Class.BaseClass;
-using PeldaRia.TestMod.Class;
-using PeldaRia.TestMod;
-using PeldaRia.TestMod.Utils;
 
 namespace AnotherClassMod.Class
 {
@@ -73,7 +66,7 @@ namespace AnotherClassMod.Class
         {
             switch (LocalizedText.CURRENT_LANGUAGE)
             {
-                case LocalizedText.Language.CN: return "主动：改变重力；被动：队友背包格子+2; 减重光环";
+                case LocalizedText.Language.SimplifiedChinese: return "主动：改变重力；被动：队友背包格子+2; 减重光环";
                 default: return "[Skill]Change Gravity. [Passive] Ally Backpack Slots +2; Aura: Weight Reduce";
             }
         }
@@ -82,7 +75,7 @@ namespace AnotherClassMod.Class
         {
             switch (LocalizedText.CURRENT_LANGUAGE)
             {
-                case LocalizedText.Language.CN: return "负重者";
+                case LocalizedText.Language.SimplifiedChinese: return "负重者";
                 default: return "Porter";
             }
         }

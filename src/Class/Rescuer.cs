@@ -7,19 +7,12 @@
 using BepInEx;
 using HarmonyLib;
 using Photon.Pun;
-using Photon.Pun.UtilityScripts;
-using Unity;
 using UnityEngine;
 using UnityEngine.InputSystem;
-using UnityEngine.InputSystem.Controls;
 using System;
 using System.Linq;
 
 using static UnityEngine.Object;
-using static PeldaRia.TestMod.Class.BaseClass;
-using PeldaRia.TestMod.Class;
-using PeldaRia.TestMod;
-using PeldaRia.TestMod.Utils;
 
 namespace AnotherClassMod.Class
 {
@@ -85,7 +78,7 @@ namespace AnotherClassMod.Class
         {
             switch (LocalizedText.CURRENT_LANGUAGE)
             {
-                case LocalizedText.Language.CN: return "技能：飞向位置最低的落后队友；被动：能缓慢治疗晕倒队友的光环";
+                case LocalizedText.Language.SimplifiedChinese: return "技能：飞向位置最低的落后队友；被动：能缓慢治疗晕倒队友的光环";
                 default: return "[Skill] Flies to the ally with the lowest position. [Passive] Emits an aura that slowly heals knocked-out allies.";
             }
         }
@@ -94,7 +87,7 @@ namespace AnotherClassMod.Class
         {
             switch (LocalizedText.CURRENT_LANGUAGE)
             {
-                case LocalizedText.Language.CN: return "救援者";
+                case LocalizedText.Language.SimplifiedChinese: return "救援者";
                 default: return "Rescuer";
             }
         }

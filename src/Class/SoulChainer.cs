@@ -11,9 +11,6 @@ using Photon.Pun;
 
 using System.Linq;
 
-using PeldaRia.TestMod.Class;
-using PeldaRia.TestMod;
-using PeldaRia.TestMod.Utils;
 
 namespace AnotherClassMod.Class
 {
@@ -115,7 +112,7 @@ namespace AnotherClassMod.Class
         {
             switch (LocalizedText.CURRENT_LANGUAGE)
             {
-                case LocalizedText.Language.CN: return "灵魂锁链者(Beta)";
+                case LocalizedText.Language.SimplifiedChinese: return "灵魂锁链者(Beta)";
                 default: return "SoulChainer(Beta)";
             }
         }
@@ -124,7 +121,7 @@ namespace AnotherClassMod.Class
         {
             switch (LocalizedText.CURRENT_LANGUAGE)
             {
-                case LocalizedText.Language.CN: return "被动：受伤状态会进行均分。主动：从队友处吸收异常状态（最多200%）。";
+                case LocalizedText.Language.SimplifiedChinese: return "被动：受伤状态会进行均分。主动：从队友处吸收异常状态（最多200%）。";
                 default: return "[Passive] Injury status build-up is shared equally. [Active] Absorbs up to 200% of negative status effects from allies for a duration";
             }
         }

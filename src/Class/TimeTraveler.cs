@@ -11,8 +11,6 @@ using Photon.Pun;
 using System.Linq;
 using System.Collections.Generic;
 
-using PeldaRia.TestMod.Class;
-using PeldaRia.TestMod.Utils;
 
 namespace AnotherClassMod.Class
 {
@@ -86,7 +84,7 @@ namespace AnotherClassMod.Class
         {
             switch (LocalizedText.CURRENT_LANGUAGE)
             {
-                case LocalizedText.Language.CN: return "技能：回到过去；被动：记录时间点(V键)";
+                case LocalizedText.Language.SimplifiedChinese: return "技能：回到过去；被动：记录时间点(V键)";
                 default: return "[Skill] Time Rewind. [Passive] Record Timeline.(key：V)";
             }
         }
@@ -95,7 +93,7 @@ namespace AnotherClassMod.Class
         {
             switch (LocalizedText.CURRENT_LANGUAGE)
             {
-                case LocalizedText.Language.CN: return "时间旅行者";
+                case LocalizedText.Language.SimplifiedChinese: return "时间旅行者";
                 default: return "TimeTraveler";
             }
         }
