@@ -83,6 +83,8 @@ public class Plugin : BaseUnityPlugin
 
     private void Update()
     {
+        // A disabled plug-in made no persistent object and sits idle.
+        if (PluginGameObject == null) return;
         // The selector only responds to input and shows its text during a round.
         if (GameStage == RichPresenceState.ROUND)
         {
@@ -126,7 +128,7 @@ public class Plugin : BaseUnityPlugin
         // The index is saved so the next PlayerClassSelector.Start can restore the class.
         if(SelectedClass.CurrentClass!=null)
             savedClassIndexInList.Value = SelectedClass.CurrentClass.ClassIndexInList();
-        harmony.UnpatchSelf();
+        harmony?.UnpatchSelf();
     }
 
 }

@@ -108,18 +108,18 @@ namespace AnotherClassMod
         {
             if (CurrentClass == null) return;
             if (CurrentClass.CDBackCircle != null) CurrentClass.CDBackCircle.enabled = false;
-            if (CurrentClass.CDCircle != null) CurrentClass.CDBackCircle.enabled = false;
-            if (CurrentClass.CDText != null) CurrentClass.CDBackCircle.enabled = false;
-            if (CurrentClass.InfoText != null) CurrentClass.CDBackCircle.enabled = false;
+            if (CurrentClass.CDCircle != null) CurrentClass.CDCircle.enabled = false;
+            if (CurrentClass.CDText != null) CurrentClass.CDText.enabled = false;
+            if (CurrentClass.InfoText != null) CurrentClass.InfoText.enabled = false;
         }
 
         void OnEnable()
         {
             if (CurrentClass == null) return;
-            if (CurrentClass.CDBackCircle != null) CurrentClass.CDBackCircle.enabled = true;
-            if (CurrentClass.CDCircle != null) CurrentClass.CDBackCircle.enabled = true;
-            if (CurrentClass.CDText != null) CurrentClass.CDBackCircle.enabled = true;
-            if (CurrentClass.InfoText != null) CurrentClass.CDBackCircle.enabled = true;
+            if (CurrentClass.CDBackCircle != null) CurrentClass.CDBackCircle.enabled = CurrentClass.IsCoolDown;
+            if (CurrentClass.CDCircle != null) CurrentClass.CDCircle.enabled = CurrentClass.IsCoolDown;
+            if (CurrentClass.CDText != null) CurrentClass.CDText.enabled = CurrentClass.IsCoolDown;
+            if (CurrentClass.InfoText != null) CurrentClass.InfoText.enabled = true;
         }
 
         public PhotonView PVReadyByTicker(bool hasDuration)

@@ -1,10 +1,10 @@
 /*
  * Gives the player a chosen partner and a speed buff that repeats while the two stand close
- * together. The skill steps through Character.AllCharacters to pick the character after the local
- * one. The aura adds up frame time. Each time that total passes a randomized interval, the aura
- * sends a FasterBoi affliction RPC to the partner's owner and to the local owner alike. The
- * partner starts as the local character, so no buff is sent until the skill has chosen someone
- * else.
+ * together. The skill steps through Character.AllCharacters to pick the character after the
+ * current partner, skipping the local one. The aura adds up frame time. Each time that total
+ * passes a randomized interval, the aura sends a FasterBoi affliction RPC to the partner's owner
+ * and to the local owner alike. The partner starts as the local character, so no buff is sent
+ * until the skill has chosen someone else.
  */
 using System;
 
@@ -65,12 +65,11 @@ namespace AnotherClassMod.Class
         public bool Skill()
         {
             var cs = Character.AllCharacters;
-            partner = Character.localCharacter;
             if (cs != null && cs.Count > 1)
             {
                 int index = cs.IndexOf(partner);
                 int count = 0;
-                while (partner == Character.localCharacter && count++ < 10) partner = cs[(++index) % cs.Count];
+                do partner = cs[(++index) % cs.Count]; while (partner == Character.localCharacter && count++ < 10);
                 // Only a player-controlled character counts; otherwise the skill reports no
                 // partner and returns false.
                 if (partner != Character.localCharacter && partner.IsPlayerControlled)
