@@ -101,9 +101,9 @@ public static class Host
     public static void RunLine(string line)
     {
         var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-        if (words.Length == 1 && Enum.TryParse(words[0], out RichPresenceState state) && Enum.IsDefined(state))
+        if (words.Length == 1 && Enum.GetNames<RichPresenceState>().Contains(words[0]))
         {
-            Presence.SetState(state);
+            Presence.SetState(Enum.Parse<RichPresenceState>(words[0]));
             Engine.RunFrame(FrameTime);
             return;
         }

@@ -49,6 +49,7 @@ public abstract class GameTest : IDisposable
     protected static void Pick<T>()
     {
         Host.RunLine("1");
-        while (SelectedClass.CurrentClass is not T) Host.RunLine("RightArrow");
+        for (int i = 0; i < 11 && SelectedClass.CurrentClass is not T; i++) Host.RunLine("RightArrow");
+        Assert.IsType<T>(SelectedClass.CurrentClass);
     }
 }
