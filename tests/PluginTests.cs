@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using AnotherClassMod;
@@ -6,6 +8,7 @@ using AnotherClassMod.Class;
 using HarmonyLib;
 using Photon.Pun;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 
 public class PluginTests : GameTest
@@ -36,13 +39,25 @@ public class PluginTests : GameTest
     {
         WriteConfig("[General]\nEnable = false\n");
         Host.Start();
-        Host.RunLine("RightArrow 1");
-        Assert.DoesNotContain("Current Class", Host.Screen());
-        Engine.Quit();
-
+        Host.RunLine("1");
         Assert.Empty(OwnPatches());
         Assert.Null(Object.FindFirstObjectByType<PlayerClassSelector>());
-        Assert.DoesNotContain("Error", Output.ToString());
+
+        // Frames and exit in a new process, as the game runs it.
+        var folder = Directory.CreateTempSubdirectory().FullName;
+        Directory.CreateDirectory(Path.Combine(folder, "BepInEx/config"));
+        File.Copy(ConfigPath, Path.Combine(folder, ConfigPath));
+        var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Example.dll"))
+            { WorkingDirectory = folder, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+        using var game = Process.Start(start);
+        game.StandardInput.Write("RightArrow\nF 1\n");
+        game.StandardInput.Close();
+        var output = game.StandardOutput.ReadToEnd() + game.StandardError.ReadToEnd();
+        game.WaitForExit();
+        Assert.Contains("exiting load.", output.Split("is disabled, exiting load.")[1]);
+        Assert.DoesNotContain("Current Class", output);
+        Assert.DoesNotContain("Error", output);
+        Assert.Equal(0, game.ExitCode);
     }
 
     [Fact]
