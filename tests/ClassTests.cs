@@ -164,7 +164,7 @@ public class ClassTests : GameTest
         Assert.Equal(6, visuals.slotVisuals.Count);
         var wheel = backpack.AddComponent<BackpackWheel>();
         wheel.InitWheel(new BackpackReference(), 4, BackpackSlot.BackpackType.Backpack);
-        Assert.Equal(7, wheel.slices.Count(s => s.gameObject.activeSelf));
+        Assert.Equal((7, 6), (wheel.slices.Length, wheel.slices.Count(s => s.gameObject.activeSelf)));
 
         // Another class in the party's place: the weight goes back and the wheel stays at 4.
         Host.RunLine("LeftArrow 1.1");
@@ -172,7 +172,7 @@ public class ClassTests : GameTest
         Assert.Equal(0f, HarmonyTemp.WeightReduce);
         var other = backpack.AddComponent<BackpackWheel>();
         other.InitWheel(new BackpackReference(), 4, BackpackSlot.BackpackType.Backpack);
-        Assert.Equal(5, other.slices.Count(s => s.gameObject.activeSelf));
+        Assert.Equal((5, 4), (other.slices.Length, other.slices.Count(s => s.gameObject.activeSelf)));
     }
 
     [Fact]

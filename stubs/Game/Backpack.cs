@@ -60,7 +60,7 @@ public class BackpackVisuals : MonoBehaviour
 
 public class BackpackWheelSlice : MonoBehaviour { }
 
-// Slice 0 is the backpack itself and the others its slots; five to start with.
+// Five slices to start with; InitWheel shows as many as the backpack has slots.
 public class BackpackWheel : MonoBehaviour
 {
     public BackpackWheelSlice[] slices;
@@ -79,6 +79,6 @@ public class BackpackWheel : MonoBehaviour
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void InitWheel(BackpackReference bp, int slotCount, BackpackSlot.BackpackType backpackType)
     {
-        for (int i = 0; i < slices.Length; i++) slices[i].gameObject.SetActive(i <= slotCount);
+        for (int i = 0; i < slices.Length; i++) slices[i].gameObject.SetActive(i < slotCount);
     }
 }
