@@ -26,9 +26,6 @@ namespace Photon.Realtime
 
     public class Room
     {
-        public Room(string name) => Name = name;
-
-        public string Name { get; }
         public Dictionary<int, Player> Players { get; } = new();
     }
 }
@@ -55,7 +52,7 @@ namespace Photon.Pun
         public static bool CreateRoom(string roomName)
         {
             if (!OfflineMode) return false;
-            CurrentRoom = new Room(roomName);
+            CurrentRoom = new Room();
             LocalPlayer = new Player(1, "Local");
             CurrentRoom.Players[1] = LocalPlayer;
             return true;

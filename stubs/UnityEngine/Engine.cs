@@ -22,7 +22,6 @@ public static class Engine
     public static void RunFrame(float deltaTime)
     {
         Time.deltaTime = deltaTime;
-        Time.time += deltaTime;
         foreach (var behaviour in Behaviours())
         {
             if (!Runs(behaviour)) continue;
@@ -80,7 +79,6 @@ public static class Engine
 public static class Time
 {
     public static float deltaTime { get; internal set; }
-    public static float time { get; internal set; }
 }
 
 public static class Input
