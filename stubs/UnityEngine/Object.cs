@@ -44,7 +44,7 @@ public class Object
     public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
     {
         var clone = Instantiate(original, null);
-        var transform = clone as Transform ?? (clone as GameObject)?.transform ?? ((Component)(Object)clone).transform;
+        var transform = clone is GameObject go ? go.transform : ((Component)(Object)clone).transform;
         transform.position = position;
         transform.rotation = rotation;
         return clone;
