@@ -45,6 +45,12 @@ public class ClassTests : GameTest
         Assert.Equal("(0.00, 0.00, 2.00)", Camera.main.transform.position.ToString());
         Assert.Equal(Bob(), Local.refs.grabbing.reachTarget);
         Assert.DoesNotContain(Engine.SceneObjects, go => go.name == "0_Items/Glider(Clone)");
+
+        // Another class picked while flying takes the glider away too.
+        Host.RunLine("F 1");
+        Assert.Contains(Engine.SceneObjects, go => go.name == "0_Items/Glider(Clone)");
+        Host.RunLine("RightArrow");
+        Assert.DoesNotContain(Engine.SceneObjects, go => go.name == "0_Items/Glider(Clone)");
     }
 
     static Character Bob() => Player("Bob");

@@ -210,7 +210,7 @@ namespace AnotherClassMod.Class
             return false;
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             UnityEngine.Object.Destroy(CDTextGO);
             UnityEngine.Object.Destroy(CDCircleGO);

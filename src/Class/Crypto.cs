@@ -147,5 +147,12 @@ namespace AnotherClassMod.Class
                 currentLocalModel = null;
             }
         }
+
+        public override void Dispose()
+        {
+            // Another class taking this one's place clears the model too, as no aura tick follows.
+            ClearCurrentModel();
+            base.Dispose();
+        }
     }
 }
