@@ -20,7 +20,7 @@ namespace AnotherClassMod;
 
 
 
-[BepInPlugin("AnotherClassMod", "com.github.talvelia.AnotherClassMod", "0.0.2")]
+[BepInPlugin(MyPluginInfo.PLUGIN_GUID, MyPluginInfo.PLUGIN_NAME, MyPluginInfo.PLUGIN_VERSION)]
 public class Plugin : BaseUnityPlugin
 {
     static private Harmony harmony;
@@ -60,17 +60,17 @@ public class Plugin : BaseUnityPlugin
 
         if (!modEnabled.Value)
         {
-            Logger?.LogInfo("com.github.talvelia.AnotherClassMod is disabled, exiting load.");
+            Logger?.LogInfo($"{MyPluginInfo.PLUGIN_NAME} is disabled, exiting load.");
             return;
         }
 
-        harmony = new Harmony("AnotherClassMod"); // 使用Harmony
+        harmony = new Harmony(MyPluginInfo.PLUGIN_GUID); // 使用Harmony
         // PatchAll applies every HarmonyPatch-annotated class in this assembly.
         harmony.PatchAll();
 
 
         //始终存在的物体
-        Logger.LogInfo("com.github.talvelia.AnotherClassMod load，0.0.2");
+        Logger.LogInfo($"{MyPluginInfo.PLUGIN_NAME} load，{MyPluginInfo.PLUGIN_VERSION}");
         PluginGameObject = new("AnotherClassMod");
         DontDestroyOnLoad(PluginGameObject);
         PhotonView view=PluginGameObject.AddComponent<PhotonView>();
@@ -123,7 +123,7 @@ public class Plugin : BaseUnityPlugin
     {
         // Plugin shutdown logic
 
-        Logger.LogInfo("com.github.talvelia.AnotherClassMod exiting load.");
+        Logger.LogInfo($"{MyPluginInfo.PLUGIN_NAME} exiting load.");
 
         // The index is saved so the next PlayerClassSelector.Start can restore the class.
         if(SelectedClass.CurrentClass!=null)
