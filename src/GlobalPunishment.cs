@@ -31,13 +31,13 @@ public class GlobalPunishment
     public static float RandomInstantiateGhostBallDuration { get; set; }
     public static float RandomInstantiateGhostBallTimeTicker { get; set; }
 
-    public static BepInEx.Configuration.ConfigFile Config { get; set; }
+    public static ConfigFile Config { get; set; }
 
     public static void UpdateGlobalPunishment()
     {
         // Only the master client spawns and broadcasts, so each hazard appears once per room
         // rather than once per player.
-        if (PhotonNetwork.IsConnectedAndReady == true && PhotonNetwork.InRoom == true && PhotonNetwork.IsMasterClient == true)
+        if (PhotonNetwork.IsConnectedAndReady && PhotonNetwork.InRoom && PhotonNetwork.IsMasterClient)
         {
             GlobalPunishment.ReadConfig(GlobalPunishment.Config);
             // The null-conditional calls skip the broadcast when there is no SelectedClass
@@ -64,9 +64,9 @@ public class GlobalPunishment
                         // Random.Range with int bounds excludes the upper bound, so the index is
                         // always a valid element. The zombie appears 2 units above that player's
                         // center.
-                        var randomInstantiatePos = playerArray[UnityEngine.Random.Range(0, playerArray.Count())].Center + Vector3.up * 2f;
+                        var randomInstantiatePos = playerArray[UnityEngine.Random.Range(0, playerArray.Length)].Center + Vector3.up * 2f;
 
-                        MushroomZombie mushroomZombie = PhotonNetwork.Instantiate($"MushroomZombie", randomInstantiatePos, UnityEngine.Random.rotation, 0)
+                        MushroomZombie mushroomZombie = PhotonNetwork.Instantiate("MushroomZombie", randomInstantiatePos, UnityEngine.Random.rotation, 0)
                             .GetComponent<MushroomZombie>();
 
                         ZombieManager.Instance.RegisterZombie(mushroomZombie);
@@ -84,18 +84,18 @@ public class GlobalPunishment
                     var playerArray = Character.AllCharacters.Where(t => t.IsPlayerControlled && !t.data.dead && !t.data.passedOut).ToArray();
                     if (playerArray.Length > 0)
                     {
-                        var targetPlayer=playerArray[UnityEngine.Random.Range(0, playerArray.Count())];
+                        var targetPlayer=playerArray[UnityEngine.Random.Range(0, playerArray.Length)];
                         // The ball spawns 25 units along world -Z from the target, regardless of
                         // which way the player faces.
                         var randomInstantiatePos = targetPlayer.Center + Vector3.back*25f;
 
-                        var mushroomZombie = PhotonNetwork.Instantiate($"GhostBall", randomInstantiatePos, Quaternion.identity, 0)
+                        var ghostBall = PhotonNetwork.Instantiate("GhostBall", randomInstantiatePos, Quaternion.identity, 0)
                             .GetComponent<Peak.GhostBall>();
 
-                        // (Vector3.up*200f).y is just 200, so the ball's height band runs from 200
-                        // below to 200 above the target's center at spawn time.
-                        mushroomZombie.maxHeight =targetPlayer.Center.y+ (Vector3.up*200f).y;
-                        mushroomZombie.chaseHeight =targetPlayer.Center.y- (Vector3.up*200f).y;
+                        // The ball's height band runs from 200 below to 200 above the target's
+                        // center at spawn time.
+                        ghostBall.maxHeight =targetPlayer.Center.y+ 200f;
+                        ghostBall.chaseHeight =targetPlayer.Center.y- 200f;
                                             
                         GlobalPunishment.RandomInstantiateGhostBallTimeTicker = 0;
                     }
