@@ -260,16 +260,13 @@ public class BackpackWheelPatches
         slotCount = Class.Porter.maxBackpackSlots;
         if (__instance.slices.Length < Class.Porter.maxBackpackSlots +1)
         {
-            var array = __instance.slices;
-            var slicesList = new List<BackpackWheelSlice>(array.Length);
-            slicesList.AddRange(array);
+            var slicesList = new List<BackpackWheelSlice>(__instance.slices);
             // The loop starts at 5, so a five-slice wheel with maxBackpackSlots 6 gets two clones
             // of slice 1 and ends with 7. The clones share slice 1's parent so they sit alongside
             // it.
             for (int index = 5; index < Class.Porter.maxBackpackSlots +1; index++)
             {
-                var instantiate = UnityEngine.Object.Instantiate(__instance.slices[1], __instance.slices[1].transform.parent);
-                slicesList.Add(instantiate);
+                slicesList.Add(UnityEngine.Object.Instantiate(__instance.slices[1], __instance.slices[1].transform.parent));
             }
 
             __instance.slices = slicesList.ToArray();
@@ -278,11 +275,11 @@ public class BackpackWheelPatches
         Quaternion localRotation = __instance.slices[0].transform.localRotation;
         // Slices are spread evenly from slice 0's original rotation; with 7 slices each step is
         // about 51.4 degrees.
-        float num = 360f / (float)__instance.slices.Length;
+        float sliceAngle = 360f / __instance.slices.Length;
         for (int index = 0; index < __instance.slices.Length; ++index)
         {
             __instance.slices[index].transform.localRotation = localRotation;
-            __instance.slices[index].transform.localRotation *= Quaternion.Euler(0.0f, 0.0f, (float)index * num);
+            __instance.slices[index].transform.localRotation *= Quaternion.Euler(0.0f, 0.0f, index * sliceAngle);
         }
 
         return true;
@@ -304,7 +301,7 @@ public class CharacterAfflictionsPatches
         
         // The weight status is scaled after the game has set it: 0.5 with WeightReduce 0.3 becomes
         // 0.35, and with 0 it is unchanged.
-        __instance.SetStatus((CharacterAfflictions.STATUSTYPE.Weight),
+        __instance.SetStatus(CharacterAfflictions.STATUSTYPE.Weight,
             __instance.currentStatuses[(int)CharacterAfflictions.STATUSTYPE.Weight] * (1f -
                 HarmonyTemp.WeightReduce));
     }
