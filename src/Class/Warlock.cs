@@ -32,7 +32,7 @@ namespace AnotherClassMod.Class
             var NearbyPlayer = new List<int>();
             var Dead = new List<Character>();
             bool all = true;
-            int ALLforNormally = 0;
+            int livingPlayerCount = 0;
             foreach (var character in Character.AllCharacters)
             {
                 // Characters that are not player-controlled, dead or fully passed out go to Dead
@@ -44,7 +44,7 @@ namespace AnotherClassMod.Class
                 }
                 else
                 {
-                    ALLforNormally++;
+                    livingPlayerCount++;
                 }
                 float distance = Vector3.Distance(character.Center, Character.localCharacter.Center);
                 // The local character is at distance 0 from itself, so it must also be pressing;
@@ -59,9 +59,9 @@ namespace AnotherClassMod.Class
                 }
             }
             // More than one living player is required: with 3 in range and pressing,
-            // ALLforNormally is 3 and the timer advances; alone, it never does.
-            bool variantNullable = ALLforNormally > 1 && all;
-            if (variantNullable)
+            // livingPlayerCount is 3 and the timer advances; alone, it never does.
+            bool ritualHolds = livingPlayerCount > 1 && all;
+            if (ritualHolds)
             {
                 CeremonyLastTime += Time.deltaTime;
                 if (CeremonyLastTime >= 5.0f)
@@ -91,9 +91,7 @@ namespace AnotherClassMod.Class
         }
         public override string InnerText_ClassDescription()
         {
-            LocalizedText.Language current = LocalizedText.CURRENT_LANGUAGE;
-            LocalizedText.Language lang = current;
-            switch (lang)
+            switch (LocalizedText.CURRENT_LANGUAGE)
             {
                 case LocalizedText.Language.SimplifiedChinese:
                     return "举行神秘仪式复活死亡队友";
@@ -103,9 +101,7 @@ namespace AnotherClassMod.Class
         }
         public override string InnerText_ClassName()
         {
-            LocalizedText.Language current = LocalizedText.CURRENT_LANGUAGE;
-            LocalizedText.Language lang = current;
-            switch (lang)
+            switch (LocalizedText.CURRENT_LANGUAGE)
             {
                 case LocalizedText.Language.SimplifiedChinese:
                     return "术士";
