@@ -57,48 +57,47 @@ namespace AnotherClassMod.Class
         public bool Skill()
         {
             if (Character.localCharacter.data.dead) return false;
-            // Despite the avg names, each value is a sum over living player-controlled characters,
-            // the caster included, and is not divided by their count.
-            float avgHunger = Character.AllCharacters.Where(c => !c.data.dead && c.IsPlayerControlled)
+            // Each value is a sum over living player-controlled characters, the caster included.
+            float totalHunger = Character.AllCharacters.Where(c => !c.data.dead && c.IsPlayerControlled)
                                                         .Sum(t => t.refs.afflictions.GetCurrentStatus(CharacterAfflictions.STATUSTYPE.Hunger));
-            float avgInjury = Character.AllCharacters.Where(c => !c.data.dead && c.IsPlayerControlled)
+            float totalInjury = Character.AllCharacters.Where(c => !c.data.dead && c.IsPlayerControlled)
                                                         .Sum(t => t.refs.afflictions.GetCurrentStatus(CharacterAfflictions.STATUSTYPE.Injury));
-            float avgPoison = Character.AllCharacters.Where(c => !c.data.dead && c.IsPlayerControlled)
+            float totalPoison = Character.AllCharacters.Where(c => !c.data.dead && c.IsPlayerControlled)
                                                         .Sum(t => t.refs.afflictions.GetCurrentStatus(CharacterAfflictions.STATUSTYPE.Poison));
-            float avgSpores = Character.AllCharacters.Where(c => !c.data.dead && c.IsPlayerControlled)
+            float totalSpores = Character.AllCharacters.Where(c => !c.data.dead && c.IsPlayerControlled)
                                                         .Sum(t => t.refs.afflictions.GetCurrentStatus(CharacterAfflictions.STATUSTYPE.Spores));
-            float avgDrowsy = Character.AllCharacters.Where(c => !c.data.dead && c.IsPlayerControlled)
+            float totalDrowsy = Character.AllCharacters.Where(c => !c.data.dead && c.IsPlayerControlled)
                                                         .Sum(t => t.refs.afflictions.GetCurrentStatus(CharacterAfflictions.STATUSTYPE.Drowsy));
-            float avgHot = Character.AllCharacters.Where(c => !c.data.dead && c.IsPlayerControlled)
+            float totalHot = Character.AllCharacters.Where(c => !c.data.dead && c.IsPlayerControlled)
                                                         .Sum(t => t.refs.afflictions.GetCurrentStatus(CharacterAfflictions.STATUSTYPE.Hot));
-            float avgCold = Character.AllCharacters.Where(c => !c.data.dead && c.IsPlayerControlled)
+            float totalCold = Character.AllCharacters.Where(c => !c.data.dead && c.IsPlayerControlled)
                                                         .Sum(t => t.refs.afflictions.GetCurrentStatus(CharacterAfflictions.STATUSTYPE.Cold));
 
-            float sum = 0f;
             // Caps the combined total at 2.0 while keeping the ratio between statuses. Example:
             // totals of Injury 1.5, Hunger 1.0 and Cold 0.5 add up to 3.0, so scalar is 2/3 and
             // they become 1.0, 0.667 and 0.333.
-            if ((sum = avgHunger + avgInjury + avgPoison + avgSpores + avgDrowsy + avgHot + avgCold) > 2.0f)
+            float sum = totalHunger + totalInjury + totalPoison + totalSpores + totalDrowsy + totalHot + totalCold;
+            if (sum > 2.0f)
             {
                 float scalar = 2.0f / sum;
-                avgHunger *= scalar;
-                avgInjury *= scalar;
-                avgPoison *= scalar;
-                avgSpores *= scalar;
-                avgDrowsy *= scalar;
-                avgHot *= scalar;
-                avgCold *= scalar;
+                totalHunger *= scalar;
+                totalInjury *= scalar;
+                totalPoison *= scalar;
+                totalSpores *= scalar;
+                totalDrowsy *= scalar;
+                totalHot *= scalar;
+                totalCold *= scalar;
             }
 
             // Each total, scaled or not, is written onto the local character through SetStatus,
             // with true as the third argument in all seven calls.
-            Character.localCharacter.refs.afflictions.SetStatus(CharacterAfflictions.STATUSTYPE.Hunger, avgHunger, true);
-            Character.localCharacter.refs.afflictions.SetStatus(CharacterAfflictions.STATUSTYPE.Injury, avgInjury, true);
-            Character.localCharacter.refs.afflictions.SetStatus(CharacterAfflictions.STATUSTYPE.Poison, avgPoison, true);
-            Character.localCharacter.refs.afflictions.SetStatus(CharacterAfflictions.STATUSTYPE.Spores, avgSpores, true);
-            Character.localCharacter.refs.afflictions.SetStatus(CharacterAfflictions.STATUSTYPE.Drowsy, avgDrowsy, true);
-            Character.localCharacter.refs.afflictions.SetStatus(CharacterAfflictions.STATUSTYPE.Hot, avgHot, true);
-            Character.localCharacter.refs.afflictions.SetStatus(CharacterAfflictions.STATUSTYPE.Cold, avgCold, true);
+            Character.localCharacter.refs.afflictions.SetStatus(CharacterAfflictions.STATUSTYPE.Hunger, totalHunger, true);
+            Character.localCharacter.refs.afflictions.SetStatus(CharacterAfflictions.STATUSTYPE.Injury, totalInjury, true);
+            Character.localCharacter.refs.afflictions.SetStatus(CharacterAfflictions.STATUSTYPE.Poison, totalPoison, true);
+            Character.localCharacter.refs.afflictions.SetStatus(CharacterAfflictions.STATUSTYPE.Spores, totalSpores, true);
+            Character.localCharacter.refs.afflictions.SetStatus(CharacterAfflictions.STATUSTYPE.Drowsy, totalDrowsy, true);
+            Character.localCharacter.refs.afflictions.SetStatus(CharacterAfflictions.STATUSTYPE.Hot, totalHot, true);
+            Character.localCharacter.refs.afflictions.SetStatus(CharacterAfflictions.STATUSTYPE.Cold, totalCold, true);
 
             // Seven zeros, one for each status set above, sent to the other clients only; the
             // caster's own statuses were set directly.
