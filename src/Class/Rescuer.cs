@@ -21,7 +21,7 @@ namespace AnotherClassMod.Class
         /// <summary>
         /// Injury removed per aura RPC.
         /// </summary>
-        float amount_1f = 0.01f;
+        float injuryAmount = 0.01f;
 
         public Rescuer()
         {
@@ -38,7 +38,7 @@ namespace AnotherClassMod.Class
             {
                 // RpcTarget.Others leaves the caster's own client out of this call.
                 SelectedClass.Instance?.PVReadyByTicker(true)?.RPC("RPC_SubtractStatus_WhoPassOut", RpcTarget.Others,
-                    Character.localCharacter.Center, 5f, CharacterAfflictions.STATUSTYPE.Injury, amount_1f);
+                    Character.localCharacter.Center, 5f, CharacterAfflictions.STATUSTYPE.Injury, injuryAmount);
             }
         }
 
