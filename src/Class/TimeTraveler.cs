@@ -16,7 +16,7 @@ namespace AnotherClassMod.Class
 {
     public class TimeTraveler : BaseClass
     {
-        KeyCode savedKeys;
+        KeyCode saveKey;
         float saveDuration = 0.5f;
         float saveTicker = 0;
         int maxSavedCount = 60;
@@ -37,12 +37,12 @@ namespace AnotherClassMod.Class
             ClassSkill = Skill;
             ClassSkillCoolDown = 40.0f;
             ClassColor = "#00B4D8";
-            savedKeys = KeyCode.V;
+            saveKey = KeyCode.V;
         }
 
         private void Aura()
         {
-            if (Input.GetKeyDown(savedKeys))
+            if (Input.GetKeyDown(saveKey))
             {
                 foreach (Character item in Character.AllCharacters.Where(ct => ct.IsPlayerControlled).ToList())
                 {
@@ -51,7 +51,7 @@ namespace AnotherClassMod.Class
                     savedCharacter saved = new()
                     {
                         savedStatus = new float[item.refs.afflictions.currentStatuses.Length],
-                        savedPosition = new Vector3(item.Center.x, item.Center.y, item.Center.z),
+                        savedPosition = item.Center,
                     };
                     System.Array.Copy(item.refs.afflictions.currentStatuses, saved.savedStatus, item.refs.afflictions.currentStatuses.Length);
                     // Indexing replaces any older snapshot for the same view ID.
