@@ -40,7 +40,7 @@ namespace AnotherClassMod.Class
             switch (LocalizedText.CURRENT_LANGUAGE)
             {
                 case LocalizedText.Language.SimplifiedChinese:
-                    return ("厨师");
+                    return "厨师";
                 default:
                     return "Cook";
             }
@@ -51,7 +51,7 @@ namespace AnotherClassMod.Class
             switch (LocalizedText.CURRENT_LANGUAGE)
             {
                 case LocalizedText.Language.SimplifiedChinese:
-                    return ("技能：生成锅；被动：抗饿光环");
+                    return "技能：生成锅；被动：抗饿光环";
                 default:
                     return "[Skill] Spawn Stovetop. [Passive] emits a hunger-reduction Aura.";
             }
